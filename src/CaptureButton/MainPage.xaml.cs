@@ -194,7 +194,6 @@ namespace CaptureButton
 
         private void SetButtonStatus(bool val)
         {
-            bool chk = true;
             Debug.WriteLine("capture SetButtonStatus Start: " + val);
             if (val == false)
             {
@@ -227,35 +226,31 @@ namespace CaptureButton
             }
             else
             {
-                if(val==chk)
+                if (_isPlayback == true)
                 {
-                    if (_isPlayback == true)
-                    {
-                        imageCaptureDim.Visibility = System.Windows.Visibility.Collapsed;
-                        imageCaptureClick.Visibility = System.Windows.Visibility.Collapsed;
-                        imageCaptureNormal.Visibility = System.Windows.Visibility.Collapsed;
+                    imageCaptureDim.Visibility = System.Windows.Visibility.Collapsed;
+                    imageCaptureClick.Visibility = System.Windows.Visibility.Collapsed;
+                    imageCaptureNormal.Visibility = System.Windows.Visibility.Collapsed;
 
-                        pl_imageCaptureDim.Visibility = System.Windows.Visibility.Collapsed;
-                        pl_imageCaptureClick.Visibility = System.Windows.Visibility.Visible;
-                        pl_imageCaptureNormal.Visibility = System.Windows.Visibility.Visible;
+                    pl_imageCaptureDim.Visibility = System.Windows.Visibility.Collapsed;
+                    pl_imageCaptureClick.Visibility = System.Windows.Visibility.Visible;
+                    pl_imageCaptureNormal.Visibility = System.Windows.Visibility.Visible;
 
-                        pl_imageCaptureNormal.Opacity = 1;
-                        pl_imageCaptureDim.Opacity = 0;
-                    }
-                    else
-                    {
-                        imageCaptureDim.Visibility = System.Windows.Visibility.Collapsed;
-                        imageCaptureClick.Visibility = System.Windows.Visibility.Visible;
-                        imageCaptureNormal.Visibility = System.Windows.Visibility.Visible;
+                    pl_imageCaptureNormal.Opacity = 1;
+                    pl_imageCaptureDim.Opacity = 0;
+                }
+                else
+                {
+                    imageCaptureDim.Visibility = System.Windows.Visibility.Collapsed;
+                    imageCaptureClick.Visibility = System.Windows.Visibility.Visible;
+                    imageCaptureNormal.Visibility = System.Windows.Visibility.Visible;
 
-                        pl_imageCaptureDim.Visibility = System.Windows.Visibility.Collapsed;
-                        pl_imageCaptureClick.Visibility = System.Windows.Visibility.Collapsed;
-                        pl_imageCaptureNormal.Visibility = System.Windows.Visibility.Collapsed;
+                    pl_imageCaptureDim.Visibility = System.Windows.Visibility.Collapsed;
+                    pl_imageCaptureClick.Visibility = System.Windows.Visibility.Collapsed;
+                    pl_imageCaptureNormal.Visibility = System.Windows.Visibility.Collapsed;
 
-                        imageCaptureNormal.Opacity = 1;
-                        imageCaptureDim.Opacity = 0;
-                    }
-
+                    imageCaptureNormal.Opacity = 1;
+                    imageCaptureDim.Opacity = 0;
                 }
             }
             Debug.WriteLine("capture SetButtonStatus End: " + val);
