@@ -115,7 +115,6 @@ namespace CaptureButton
 
             SetButtonStatus(false);
 
-            _saveFileDialog = null;
             _saveFileDialog = new SaveFileDialog();
 
             _localMessageSender.SendAsync("GetImage");
@@ -274,7 +273,6 @@ namespace CaptureButton
 
             SetButtonStatus(false);
 
-            _saveFileDialog = null;
             _saveFileDialog = new SaveFileDialog();
 
             _localMessageSender.SendAsync("GetImage");
@@ -329,7 +327,6 @@ namespace CaptureButton
 
             SetButtonStatus(false);
 
-            _saveFileDialog = null;
             _saveFileDialog = new SaveFileDialog();
 
             _localMessageSender.SendAsync("GetImage");
