@@ -111,7 +111,7 @@ namespace CaptureButton
 
         void CaptureBitmap()
         {
-            bool? DialogResult = false;
+            bool? dialogResult = false;
 
             SetButtonStatus(false);
 
@@ -125,14 +125,14 @@ namespace CaptureButton
 
             try
             {
-                DialogResult = _saveFileDialog.ShowDialog();
+                dialogResult = _saveFileDialog.ShowDialog();
             }
             catch (Exception ex)
             {
                 Debug.WriteLine("capture ShowDialog Error : " + ex.ToString());
             }
 
-            if (DialogResult ?? true == true)
+            if (dialogResult ?? true == true)
             {
                 _writeOK = true;
                 Debug.WriteLine("capture started");
@@ -170,10 +170,10 @@ namespace CaptureButton
                         {
                             try
                             {
-                                Stream Str = _saveFileDialog.OpenFile();
-                                Str.Write(_bmpImage, 0, _bmpImage.Length);
-                                Str.Flush();
-                                Str.Close();
+                                Stream stream = _saveFileDialog.OpenFile();
+                                stream.Write(_bmpImage, 0, _bmpImage.Length);
+                                stream.Flush();
+                                stream.Close();
                             }
                             catch (System.Exception ex)
                             {
@@ -269,7 +269,7 @@ namespace CaptureButton
             imageCaptureNormal.Opacity = 1;
             imageCaptureClick.Opacity = 0;
 
-            bool? DialogResult = false;
+            bool? dialogResult = false;
 
             SetButtonStatus(false);
 
@@ -283,14 +283,14 @@ namespace CaptureButton
 
             try
             {
-                DialogResult = _saveFileDialog.ShowDialog();
+                dialogResult = _saveFileDialog.ShowDialog();
             }
             catch (Exception ex)
             {
                 Debug.WriteLine("capture ShowDialog Error : " + ex.ToString());
             }
 
-            if (DialogResult ?? true == true)
+            if (dialogResult ?? true == true)
             {
                 _writeOK = true;
                 Debug.WriteLine("capture started");
@@ -323,7 +323,7 @@ namespace CaptureButton
             pl_imageCaptureNormal.Opacity = 1;
             pl_imageCaptureClick.Opacity = 0;
 
-            bool? DialogResult = false;
+            bool? dialogResult = false;
 
             SetButtonStatus(false);
 
@@ -337,14 +337,14 @@ namespace CaptureButton
 
             try
             {
-                DialogResult = _saveFileDialog.ShowDialog();
+                dialogResult = _saveFileDialog.ShowDialog();
             }
             catch (Exception ex)
             {
                 Debug.WriteLine("capture ShowDialog Error : " + ex.ToString());
             }
 
-            if (DialogResult ?? true == true)
+            if (dialogResult ?? true == true)
             {
                 _writeOK = true;
                 Debug.WriteLine("capture started");
